@@ -26,7 +26,7 @@ void Print(string step)
     Console.WriteLine($"after {step}: {avatar.name} under {avatar.parent.name}, turned {avatar.localEulerAngles.y} on Y, Hips at {avatar.Find("Root").Find("Hips").localPosition.y}");
     foreach (SkinnedMeshRenderer part in avatar.GetComponentsInChildren<SkinnedMeshRenderer>())
     {
-        Console.WriteLine($"  {part.name}: mesh {part.sharedMesh.name}, materials {string.Join(" ", part.materials.Select(material => material.name))}, root {part.rootBone.name} at {part.rootBone.localPosition.y}, bones {string.Join(" ", part.bones.Select(bone => bone.name))}");
+        Console.WriteLine($"  {part.name}: mesh {part.sharedMesh.name}, materials {string.Join(" ", part.materials.Select(material => material.name))}, root {part.rootBone.name} at {part.rootBone.localPosition.y}, bones {string.Join(" ", part.bones.Select(bone => bone?.name ?? "none"))}");
     }
 }
 
@@ -44,7 +44,7 @@ public static class Scene
         target.SetActive(targetActive);
         GameObject characterRoot = new GameObject { name = "CharacterRoot" };
         characterRoot.AddComponent<Character>();
-        AvatarManager manager = new GameObject { name = "Manager" }.AddComponent<AvatarManager>();
+        AvatarManager manager = new GameObject().AddComponent<AvatarManager>();
         manager.characterRoot = characterRoot;
         manager.targetAvatar = target;
         manager.sourceObjs = new[] { Model("0", 1, "Face", "Body", "Hair001"), model1 };

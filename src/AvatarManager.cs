@@ -62,7 +62,7 @@ public class AvatarManager : MonoBehaviour
         {
             targetTrans = targetAvatar.transform;
         }
-        var srcs = targetTrans.GetComponentsInChildren<SkinnedMeshRenderer>();
+        var srcs = targetTrans.GetComponentsInChildren<SkinnedMeshRenderer>(true);
         if (srcs != null && srcs.Length > 0)
         {
             for (int i = 0; i < srcs.Length; ++i)
@@ -72,14 +72,14 @@ public class AvatarManager : MonoBehaviour
                 GameObject.DestroyImmediate(srcs[i].gameObject);
             }
         }
-        targetHips = targetTrans.GetComponentsInChildren<Transform>();
+        targetHips = targetTrans.GetComponentsInChildren<Transform>(true);
     }
 
     private void LoadData()
     {
         for (int i = 0; i < sourceTrans.Length; ++i)
         {
-            SkinnedMeshRenderer[] smrs = sourceTrans[i].GetComponentsInChildren<SkinnedMeshRenderer>();
+            SkinnedMeshRenderer[] smrs = sourceTrans[i].GetComponentsInChildren<SkinnedMeshRenderer>(true);
             foreach (SkinnedMeshRenderer smr in smrs)
             {
                 //Take the object which has the matching skinned mesh renderers
@@ -117,7 +117,7 @@ public class AvatarManager : MonoBehaviour
         GameObject.DestroyImmediate(source.gameObject);
 
         // Parts changed after this bind to the new skeleton.
-        targetHips = ins.GetComponentsInChildren<Transform>();
+        targetHips = ins.GetComponentsInChildren<Transform>(true);
 
         // Rebind makes the Animator pick up the replaced transforms.
         targetTrans.GetComponent<Animator>().Rebind();
@@ -129,9 +129,11 @@ public class AvatarManager : MonoBehaviour
         List<Transform> bones = new List<Transform>();
         Transform root = null;
         // Bones are matched by name, in source.bones order, so the array lines up with the source
-        // mesh. root stays null if no target transform has the source root bone's name.
+        // mesh; a missing bone stays null. root stays null if no target transform has the source
+        // root bone's name.
         foreach (Transform sourceBone in source.bones)
         {
+            Transform match = null;
             foreach (Transform targetBone in targetHips)
             {
                 if (root == null && targetBone.name == source.rootBone.name)
@@ -140,10 +142,11 @@ public class AvatarManager : MonoBehaviour
                 }
                 if (sourceBone.name == targetBone.name)
                 {
-                    bones.Add(targetBone);
+                    match = targetBone;
                     break;
                 }
             }
+            bones.Add(match);
         }
         targetData[partName].rootBone = root;
         targetData[partName].bones = bones.ToArray();

@@ -20,11 +20,10 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj)
         {
             GameObject gameObject = (GameObject)obj;
-            foreach (Transform destroyed in gameObject.GetComponentsInChildren<Transform>())
+            foreach (Transform destroyed in gameObject.GetComponentsInChildren<Transform>(true))
             {
                 scene.Remove(destroyed.gameObject);
             }
-            gameObject.transform.parent = null;
         }
 
         public static T FindObjectOfType<T>() where T : Object => scene.SelectMany(gameObject => gameObject.components).OfType<T>().FirstOrDefault();
@@ -57,13 +56,13 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        // Itself, then each child's subtree in order; inactive objects are included.
-        public T[] GetComponentsInChildren<T>()
+        // Itself, then each child's subtree; inactive objects only if asked for.
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            IEnumerable<T> found = components.OfType<T>();
+            IEnumerable<T> found = components.OfType<T>().Where(component => includeInactive || activeInHierarchy);
             foreach (Transform child in transform.children)
             {
-                found = found.Concat(child.gameObject.GetComponentsInChildren<T>());
+                found = found.Concat(child.gameObject.GetComponentsInChildren<T>(includeInactive));
             }
             return found.ToArray();
         }
@@ -99,7 +98,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
         internal void CopyTo(GameObject target)
         {
@@ -114,9 +113,8 @@ namespace UnityEngine
         public Transform parent;
         public Vector3 localPosition;
         public Vector3 localEulerAngles;
-        public Vector3 localScale = Vector3.one;
+        public Vector3 localScale;
 
-        // The live game objects under this one, in the order they were made.
         internal IEnumerable<Transform> children => scene.Select(gameObject => gameObject.transform).Where(child => child.parent == this).ToArray();
 
         public void SetParent(Transform value) => parent = value;
@@ -146,7 +144,6 @@ namespace UnityEngine
 
     public class Animator : Component
     {
-        // There is no animation system here to bind again.
         public void Rebind()
         {
         }

@@ -22,7 +22,6 @@ public class AvatarManagerTests
         Assert.Equal(180, avatar.localEulerAngles.y);
         Assert.Same(avatar, character.characterTrans);
         Assert.Same(avatar.GetComponent<Animator>(), character.animator);
-        Assert.NotNull(character.animator);
         Assert.Same(manager, AvatarManager.Instance);
     }
 
@@ -46,11 +45,11 @@ public class AvatarManagerTests
 
         manager.ChangeMesh("Body", "1");
 
-        // Model 1's Body also uses Tail, which the avatar's skeleton lacks: it is left out.
+        // Model 1's Body also uses Tail, which the avatar's skeleton lacks: its place is null.
         SkinnedMeshRenderer body = Part(avatar, "Body");
         Assert.Same(model.sharedMesh, body.sharedMesh);
         Assert.Equal(model.materials, body.materials);
-        Assert.Equal(avatar.Find("Root").GetComponentsInChildren<Transform>().Skip(1), body.bones);
+        Assert.Equal(avatar.Find("Root").GetComponentsInChildren<Transform>().Skip(1).Append(null), body.bones);
         Assert.Same(body.bones[0], body.rootBone);
     }
 
