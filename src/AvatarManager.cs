@@ -104,17 +104,17 @@ public class AvatarManager : MonoBehaviour
 
     public void SetBone(int modelIndex)
     {
-        Transform source = targetTrans.Find("Root");
+        Transform root = targetTrans.Find("Root");
         GameObject ins = GameObject.Instantiate(sourceTrans[modelIndex].Find("Root").gameObject);
         // The clone keeps the name "Root" so the next Find("Root") locates it.
-        ins.name = source.name;
+        ins.name = root.name;
 
         ins.transform.parent = targetTrans;
         ins.transform.localPosition = Vector3.zero;
         ins.transform.localEulerAngles = Vector3.zero;
         ins.transform.localScale = Vector3.one;
 
-        GameObject.DestroyImmediate(source.gameObject);
+        GameObject.DestroyImmediate(root.gameObject);
 
         // Parts changed after this bind to the new skeleton.
         targetHips = ins.GetComponentsInChildren<Transform>(true);
