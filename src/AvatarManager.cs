@@ -62,14 +62,14 @@ public class AvatarManager : MonoBehaviour
         {
             targetTrans = targetAvatar.transform;
         }
-        var srcs = targetTrans.GetComponentsInChildren<SkinnedMeshRenderer>(true);
-        if (srcs != null && srcs.Length > 0)
+        var smrs = targetTrans.GetComponentsInChildren<SkinnedMeshRenderer>(true);
+        if (smrs != null && smrs.Length > 0)
         {
-            for (int i = 0; i < srcs.Length; ++i)
+            for (int i = 0; i < smrs.Length; ++i)
             {
                 // The target's own meshes are removed immediately, so the bone list collected next
                 // holds only skeleton transforms.
-                GameObject.DestroyImmediate(srcs[i].gameObject);
+                GameObject.DestroyImmediate(smrs[i].gameObject);
             }
         }
         targetHips = targetTrans.GetComponentsInChildren<Transform>(true);
