@@ -11,7 +11,7 @@ public class AvatarManager : MonoBehaviour
 
     private Transform[] sourceTrans;
     private Transform   targetTrans;
-    private Transform[] targetHips;
+    private Transform[] targetBones;
 
     private Dictionary<string, Dictionary<string, SkinnedMeshRenderer>> sourceData = new Dictionary<string, Dictionary<string, SkinnedMeshRenderer>>();
     private Dictionary<string, SkinnedMeshRenderer> targetData = new Dictionary<string, SkinnedMeshRenderer>();
@@ -72,7 +72,7 @@ public class AvatarManager : MonoBehaviour
                 GameObject.DestroyImmediate(smrs[i].gameObject);
             }
         }
-        targetHips = targetTrans.GetComponentsInChildren<Transform>(true);
+        targetBones = targetTrans.GetComponentsInChildren<Transform>(true);
     }
 
     private void LoadData()
@@ -117,7 +117,7 @@ public class AvatarManager : MonoBehaviour
         GameObject.DestroyImmediate(root.gameObject);
 
         // Parts changed after this bind to the new skeleton.
-        targetHips = ins.GetComponentsInChildren<Transform>(true);
+        targetBones = ins.GetComponentsInChildren<Transform>(true);
 
         // Rebind makes the Animator pick up the replaced transforms.
         targetTrans.GetComponent<Animator>().Rebind();
@@ -134,7 +134,7 @@ public class AvatarManager : MonoBehaviour
         foreach (Transform sourceBone in source.bones)
         {
             Transform match = null;
-            foreach (Transform targetBone in targetHips)
+            foreach (Transform targetBone in targetBones)
             {
                 if (root == null && targetBone.name == source.rootBone.name)
                 {
